@@ -300,7 +300,7 @@ namespace Rhino.Geometry
         internal Brep(Curve[] edges) { this.edges = edges; }
 
         public BoundingBox GetBoundingBox(bool accurate) =>
-            new BoundingBox(edges.SelectMany(e => new[] { e.GetBoundingBox(accurate).Min, e.GetBoundingBox(accurate).Max }));
+            new BoundingBox(edges.Select(e => e.GetBoundingBox(accurate)).SelectMany(box => new[] { box.Min, box.Max }));
 
         public override string ToString() => $"Brep {GetBoundingBox(true)}";
     }
