@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino.Geometry;
+using Rhino.Geometry.Intersect;
 
 namespace Grandstand.Core
 {
@@ -103,13 +105,17 @@ namespace Grandstand.Core
             double seatZoneWidth = profileData.ToePoints[0].X - focusPoint.X;
             if (seatZoneWidth < 0) seatZoneWidth = 0;
 
-            // Build AisleLines radiating from the ray origin across the grandstand extent
+            // Build AisleLines radiating from the ray origin across the grandstand extent. Their
+            // offsets are measured from where the ray crosses the stage outline, or from the ray
+            // origin when it does not cross it.
             for (int i = 0; i < aisleDirs.Count; i++)
             {
                 var dvec = aisleDirs[i];
-                var pt1 = new Point3d(rayOrigin.X + dvec.X * seatZoneWidth, rayOrigin.Y + dvec.Y * seatZoneWidth, rayOrigin.Z);
-                var pt2 = new Point3d(rayOrigin.X + dvec.X * (maxOffset * 1.5 + profileData.TreadDepth), 
-                                       rayOrigin.Y + dvec.Y * (maxOffset * 1.5 + profileData.TreadDepth), rayOrigin.Z);
+                var stageOrigin = new Point3d(rayOrigin.X, rayOrigin.Y, stageCurve.PointAtStart.Z);
+                double edge = FirstCrossing(stageCurve, stageOrigin, dvec, tol)?.ParameterB ?? 0;
+                var pt1 = new Point3d(rayOrigin.X + dvec.X * (edge + seatZoneWidth), rayOrigin.Y + dvec.Y * (edge + seatZoneWidth), rayOrigin.Z);
+                var pt2 = new Point3d(rayOrigin.X + dvec.X * (edge + maxOffset * 1.5 + profileData.TreadDepth), 
+                                       rayOrigin.Y + dvec.Y * (edge + maxOffset * 1.5 + profileData.TreadDepth), rayOrigin.Z);
                 res.AisleLines.Add(new Line(pt1, pt2));
             }
 
@@ -155,10 +161,12 @@ namespace Grandstand.Core
                     var aisleLineB = new Line(new Point3d(rayOrigin.X, rayOrigin.Y, tPt.Z), 
                                               new Point3d(rayOrigin.X, rayOrigin.Y, tPt.Z) + vecB * (maxOffset * 2 + 10000));
 
-                    // Each aisle ray's midpoint is projected onto the row curve to find the cut
-                    // parameters.
+                    // The row is cut where each aisle ray first crosses it; a ray that misses the
+                    // row falls back to the row point closest to the ray's midpoint.
                     rowCrv.ClosestPoint(aisleLineA.PointAt(0.5), out double tA);
                     rowCrv.ClosestPoint(aisleLineB.PointAt(0.5), out double tB);
+                    tA = FirstCrossing(rowCrv, aisleLineA.From, vecA, tol)?.ParameterA ?? tA;
+                    tB = FirstCrossing(rowCrv, aisleLineB.From, vecB, tol)?.ParameterA ?? tB;
 
                     if (tA > tB && !isClosed)
                     {
@@ -265,6 +273,19 @@ namespace Grandstand.Core
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Casts a ray from start along the unit vector dir past the far side of the curve's
+        /// bounding box. Returns its crossing with the curve nearest start, whose ParameterB is the
+        /// distance from start, or null when it misses.
+        /// </summary>
+        private static IntersectionEvent FirstCrossing(Curve crv, Point3d start, Vector3d dir, double tol)
+        {
+            var box = crv.GetBoundingBox(true);
+            double reach = (box.Center - start).Length + (box.Max - box.Min).Length;
+            var hits = Intersection.CurveCurve(crv, new LineCurve(start, start + dir * reach), tol, tol);
+            return hits?.OrderBy(h => h.ParameterB).FirstOrDefault();
         }
 
         private static List<Point3d> FlattenSeats(List<List<Point3d>> seatsByRow)

@@ -1,6 +1,7 @@
-// Stand-in for RhinoCommon's curves and surfaces. Every curve is held as a polyline of points and
-// is parameterised by arc length, so its Domain is [0, length]; arcs and ellipses are sampled into
-// short segments. Only the members that the Grandstand plug-in calls are here.
+// Stand-in for RhinoCommon's curves, surfaces and curve intersections. Every curve is held as a
+// polyline of points and is parameterised by arc length, so its Domain is [0, length]; arcs and
+// ellipses are sampled into short segments. Only the members that the Grandstand plug-in calls
+// are here.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -178,6 +179,8 @@ namespace Rhino.Geometry
             return joined.ToArray();
         }
 
+        internal IReadOnlyList<Point3d> Vertices => points;
+
         public override string ToString() =>
             $"Curve length {GetLength():0.##} {(IsClosed ? "closed" : "open")} from {PointAtStart} to {points[points.Count - 1]}";
 
@@ -303,5 +306,64 @@ namespace Rhino.Geometry
             new BoundingBox(edges.Select(e => e.GetBoundingBox(accurate)).SelectMany(box => new[] { box.Min, box.Max }));
 
         public override string ToString() => $"Brep {GetBoundingBox(true)}";
+    }
+}
+
+namespace Rhino.Geometry.Intersect
+{
+    public class IntersectionEvent
+    {
+        /// <summary>The arc length on the first curve.</summary>
+        public double ParameterA { get; internal set; }
+
+        /// <summary>The arc length on the second curve.</summary>
+        public double ParameterB { get; internal set; }
+    }
+
+    public class CurveIntersections : List<IntersectionEvent>
+    {
+    }
+
+    public static class Intersection
+    {
+        /// <summary>
+        /// Each place where a segment of curveA passes within tolerance of a segment of curveB.
+        /// Parallel segments give no event, and a crossing at a shared vertex may give two.
+        /// </summary>
+        public static CurveIntersections CurveCurve(Curve curveA, Curve curveB, double tolerance, double overlapTolerance)
+        {
+            var events = new CurveIntersections();
+            var a = curveA.Vertices;
+            var b = curveB.Vertices;
+            double startA = 0;
+            for (int i = 0; i + 1 < a.Count; i++)
+            {
+                var u = a[i + 1] - a[i];
+                double startB = 0;
+                for (int j = 0; j + 1 < b.Count; j++)
+                {
+                    var v = b[j + 1] - b[j];
+                    var w = a[i] - b[j];
+                    double uu = Vector3d.Multiply(u, u), uv = Vector3d.Multiply(u, v), vv = Vector3d.Multiply(v, v);
+                    double uw = Vector3d.Multiply(u, w), vw = Vector3d.Multiply(v, w);
+                    double denominator = uu * vv - uv * uv;
+                    if (denominator > 1e-12 * uu * vv)
+                    {
+                        // The closest points of the two lines, as fractions of each segment.
+                        double s = (uv * vw - vv * uw) / denominator, t = (uu * vw - uv * uw) / denominator;
+                        double slackA = tolerance / Math.Sqrt(uu), slackB = tolerance / Math.Sqrt(vv);
+                        s = s < -slackA || s > 1 + slackA ? double.NaN : Math.Max(0, Math.Min(1, s));
+                        t = t < -slackB || t > 1 + slackB ? double.NaN : Math.Max(0, Math.Min(1, t));
+                        if (!double.IsNaN(s) && !double.IsNaN(t) && (a[i] + u * s - (b[j] + v * t)).Length <= tolerance)
+                        {
+                            events.Add(new IntersectionEvent { ParameterA = startA + s * Math.Sqrt(uu), ParameterB = startB + t * Math.Sqrt(vv) });
+                        }
+                    }
+                    startB += Math.Sqrt(vv);
+                }
+                startA += u.Length;
+            }
+            return events;
+        }
     }
 }

@@ -91,15 +91,34 @@ namespace Grandstand.Tests
             Assert.Equal(7, build.Out<Line>("SL").Count);
         }
 
-        [Fact]
-        public void CapacityTotalsAgreeWithRowsSectionsAndReport()
+        [Theory]
+        [InlineData(0)]
+        [InlineData(2)]
+        public void CapacityTotalsAgreeWithRowsSectionsAndReport(int type)
         {
-            var (_, capacity) = CapacityDefinition(0);
+            var (_, capacity) = CapacityDefinition(type);
             int total = capacity.One<int>("TS");
             Assert.True(total > 0);
             Assert.Equal(total, capacity.Out<int>("SR").Sum());
             Assert.Equal(total, capacity.Out<int>("SS").Sum());
             Assert.Contains($">>> TOTAL SEATS: {total} <<<", capacity.One<string>("SM"));
+            // Each aisle starts by the first row, 5000 from the stage edge, and every seat keeps
+            // clear of it by half the aisle width of 1200.
+            var stage = (Curve)capacity.Params.Input.First(p => p.NickName == "SC").VolatileData[0];
+            foreach (var aisle in capacity.Out<Line>("AL"))
+            {
+                stage.ClosestPoint(aisle.From, out double t);
+                Assert.True((stage.PointAt(t) - aisle.From).Length > 4000);
+                Assert.All(capacity.Out<Point3d>("SP"), seat => Assert.True(PlanDistance(aisle, seat) >= 600));
+            }
+        }
+
+        private static double PlanDistance(Line line, Point3d point)
+        {
+            var d = line.To - line.From;
+            var w = point - line.From;
+            double along = Math.Max(0, Math.Min(1, (w.X * d.X + w.Y * d.Y) / (d.X * d.X + d.Y * d.Y)));
+            return Math.Sqrt(Math.Pow(w.X - d.X * along, 2) + Math.Pow(w.Y - d.Y * along, 2));
         }
 
         /// <summary>Stage Setup of the given type feeding a Variable C profile and Grandstand Capacity.</summary>
