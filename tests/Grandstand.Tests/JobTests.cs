@@ -105,11 +105,12 @@ namespace Grandstand.Tests
             // Each aisle starts by the first row, 5000 from the stage edge, and every seat keeps
             // clear of it by half the aisle width of 1200.
             var stage = (Curve)capacity.Params.Input.First(p => p.NickName == "SC").VolatileData[0];
+            var seats = capacity.Out<Point3d>("SP");
             foreach (var aisle in capacity.Out<Line>("AL"))
             {
                 stage.ClosestPoint(aisle.From, out double t);
                 Assert.True((stage.PointAt(t) - aisle.From).Length > 4000);
-                Assert.All(capacity.Out<Point3d>("SP"), seat => Assert.True(PlanDistance(aisle, seat) >= 600));
+                Assert.All(seats, seat => Assert.True(PlanDistance(aisle, seat) >= 600));
             }
         }
 
