@@ -191,7 +191,7 @@ namespace Grandstand.Core
             double y = focusPoint.Y;
             double currDist = focusPoint.X + firstRowDist;
             // Holds the current toe height; it starts at focus level and grows with each riser.
-            double firstToeH = focusPoint.Z;
+            double currH = focusPoint.Z;
             
             ptsCrv.Add(new Point3d(currDist, y, focusPoint.Z));
 
@@ -211,7 +211,7 @@ namespace Grandstand.Core
                         currTierRows = 0;
                     }
                     currDist += walkwayWidth;
-                    ptsCrv.Add(new Point3d(currDist, y, firstToeH));
+                    ptsCrv.Add(new Point3d(currDist, y, currH));
                 }
                 else
                 {
@@ -222,21 +222,21 @@ namespace Grandstand.Core
                     if (isFirstRow)
                     {
                         riserH = firstRowHeight;
-                        eyeH = firstToeH + riserH + eyeHeight;
+                        eyeH = currH + riserH + eyeHeight;
                     }
                     else if (walkwayStep > 0)
                     {
                         riserH = walkwayStep;
-                        eyeH = firstToeH + riserH + eyeHeight;
+                        eyeH = currH + riserH + eyeHeight;
                     }
                     else
                     {
                         double lastDx = lastEye.X - focusPoint.X;
                         if (lastDx <= 0) lastDx = 1.0;
                         eyeH = focusPoint.Z + (cMin + lastEye.Z - focusPoint.Z) * dx / lastDx;
-                        riserH = eyeH - eyeHeight - firstToeH;
+                        riserH = eyeH - eyeHeight - currH;
                         if (riserH < 0.0) riserH = 0.0;
-                        eyeH = firstToeH + riserH + eyeHeight;
+                        eyeH = currH + riserH + eyeHeight;
                     }
 
                     int rows = tier.RowCount;
@@ -253,10 +253,10 @@ namespace Grandstand.Core
                     for (int j = 0; j < rows; j++)
                     {
                         double risePerRow = (j == 0) ? riserH : globalMinRise;
-                        firstToeH += risePerRow;
-                        ptsCrv.Add(new Point3d(currDist, y, firstToeH));
+                        currH += risePerRow;
+                        ptsCrv.Add(new Point3d(currDist, y, currH));
                         
-                        var currentEye = new Point3d(currDist, y, firstToeH + eyeHeight);
+                        var currentEye = new Point3d(currDist, y, currH + eyeHeight);
                         // The first row has no previous eye, so its C value is NaN.
                         double actualC = double.NaN;
                         if (!isFirstRow)
@@ -264,7 +264,7 @@ namespace Grandstand.Core
                             actualC = ComputeActualC(currentEye, lastEye, focusPoint);
                         }
 
-                        data.ToePoints.Add(new Point3d(currDist, y, firstToeH));
+                        data.ToePoints.Add(new Point3d(currDist, y, currH));
                         data.EyePoints.Add(currentEye);
                         data.Sightlines.Add(new Line(currentEye, focusPoint));
                         data.RiserHeights.Add(risePerRow);
@@ -275,7 +275,7 @@ namespace Grandstand.Core
                         isFirstRow = false;
                         currTierRows++;
                         currDist += treadDepth;
-                        ptsCrv.Add(new Point3d(currDist, y, firstToeH));
+                        ptsCrv.Add(new Point3d(currDist, y, currH));
                     }
                 }
             }
