@@ -63,7 +63,6 @@ namespace Grandstand.Core
             res.NumberOfSections = numSections;
             res.NumberOfAisles = numAisles;
 
-            var aislePts = new List<double>();
             var aisleDirs = new List<Vector3d>();
             // Aisles radiate from the optional layout focus, or else from the stage bounding-box
             // centre.
@@ -75,7 +74,6 @@ namespace Grandstand.Core
                 {
                     double frac = (double)i / numAisles;
                     bandCurve.LengthParameter(frac * bandLength, out double tParam);
-                    aislePts.Add(tParam);
                     var pt = bandCurve.PointAt(tParam);
                     var dVec = (pt - rayOrigin);
                     dVec.Z = 0;
@@ -93,7 +91,6 @@ namespace Grandstand.Core
                     // numAisles must be 2 or more, which the sections-plus-one rule ensures.
                     double frac = (double)i / (numAisles - 1);
                     bandCurve.LengthParameter(frac * bandLength, out double tParam);
-                    aislePts.Add(tParam);
                     var pt = bandCurve.PointAt(tParam);
                     var dVec = (pt - rayOrigin);
                     dVec.Z = 0;
