@@ -147,11 +147,11 @@ namespace Grandstand.Core
 
                 for (int s = 0; s < numSections; s++)
                 {
-                    int secA = s;
-                    int secB = isClosed ? (s + 1) % numSections : s + 1;
+                    int aisleA = s;
+                    int aisleB = isClosed ? (s + 1) % numSections : s + 1;
 
-                    var vecA = aisleDirs[secA];
-                    var vecB = aisleDirs[secB];
+                    var vecA = aisleDirs[aisleA];
+                    var vecB = aisleDirs[aisleB];
                     
                     var aisleLineA = new Line(new Point3d(rayOrigin.X, rayOrigin.Y, tPt.Z), 
                                               new Point3d(rayOrigin.X, rayOrigin.Y, tPt.Z) + vecA * (maxOffset * 2 + 10000));
@@ -221,12 +221,12 @@ namespace Grandstand.Core
                         var normal = new Vector3d(-tangent.Y, tangent.X, 0);
                         var plane = new Plane(seatPos, tangent, normal);
 
-                        double seatD = seatWidth * 0.9;
+                        double seatBreadth = seatWidth * 0.9;
                         // The seat depth is a fixed 400 model units whatever seatWidth is; the
                         // seat breadth is 90% of seatWidth.
-                        double seatD2 = 400.0;
+                        double seatDepth = 400.0;
 
-                        var rect = new Rectangle3d(plane, new Interval(-seatD / 2, seatD / 2), new Interval(-seatD2 / 2, seatD2 / 2));
+                        var rect = new Rectangle3d(plane, new Interval(-seatBreadth / 2, seatBreadth / 2), new Interval(-seatDepth / 2, seatDepth / 2));
                         res.SeatRectangles.Add(rect.ToNurbsCurve());
 
                         rowTotalSeats++;
@@ -288,9 +288,9 @@ namespace Grandstand.Core
         private static List<Point3d> FlattenSeats(List<List<Point3d>> seatsByRow)
         {
             var list = new List<Point3d>();
-            foreach(var rows in seatsByRow)
+            foreach(var row in seatsByRow)
             {
-                list.AddRange(rows);
+                list.AddRange(row);
             }
             return list;
         }
