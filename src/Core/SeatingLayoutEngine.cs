@@ -105,10 +105,10 @@ namespace Grandstand.Core
             // Build AisleLines radiating from the ray origin across the grandstand extent. Their
             // offsets are measured from where the ray crosses the stage outline, or from the ray
             // origin when it does not cross it.
+            var stageOrigin = new Point3d(rayOrigin.X, rayOrigin.Y, stageCurve.PointAtStart.Z);
             for (int i = 0; i < aisleDirs.Count; i++)
             {
                 var dvec = aisleDirs[i];
-                var stageOrigin = new Point3d(rayOrigin.X, rayOrigin.Y, stageCurve.PointAtStart.Z);
                 double edge = FirstCrossing(stageCurve, stageOrigin, dvec, tol)?.ParameterB ?? 0;
                 var pt1 = new Point3d(rayOrigin.X + dvec.X * (edge + seatZoneWidth), rayOrigin.Y + dvec.Y * (edge + seatZoneWidth), rayOrigin.Z);
                 var pt2 = new Point3d(rayOrigin.X + dvec.X * (edge + maxOffset * 1.5 + profileData.TreadDepth), 
@@ -144,6 +144,8 @@ namespace Grandstand.Core
                 res.RowCurves.Add(rowCrv);
                 var rowSeats = new List<Point3d>();
                 int rowTotalSeats = 0;
+                // Each aisle ray's first crossing with this row; neighbouring sections share one.
+                var rowCuts = aisleDirs.Select(v => FirstCrossing(rowCrv, new Point3d(rayOrigin.X, rayOrigin.Y, tPt.Z), v, tol)).ToList();
 
                 for (int s = 0; s < numSections; s++)
                 {
@@ -162,8 +164,8 @@ namespace Grandstand.Core
                     // row falls back to the row point closest to the ray's midpoint.
                     rowCrv.ClosestPoint(aisleLineA.PointAt(0.5), out double tA);
                     rowCrv.ClosestPoint(aisleLineB.PointAt(0.5), out double tB);
-                    tA = FirstCrossing(rowCrv, aisleLineA.From, vecA, tol)?.ParameterA ?? tA;
-                    tB = FirstCrossing(rowCrv, aisleLineB.From, vecB, tol)?.ParameterA ?? tB;
+                    tA = rowCuts[aisleA]?.ParameterA ?? tA;
+                    tB = rowCuts[aisleB]?.ParameterA ?? tB;
 
                     if (tA > tB && !isClosed)
                     {
